@@ -656,6 +656,9 @@ namespace TradePlugin
                         // form is returned as though the check passed, with info left at the
                         // success text.
                         mainForm = new TMainForm(tradeLibrary, myHost.IdentityType);
+                        mainForm.LockFormEvent += new EventHandler(mainForm_LockFormEvent);
+                        mainForm.KLineEvent += new EventHandler<InterFace.CommodityInfoEventArgs>(mainForm_KLineEvent);
+                        mainForm.MinLineEvent += new EventHandler<InterFace.CommodityInfoEventArgs>(mainForm_MinLineEvent);
                         InterFace.TopLevel = false;
                         myLoginedForm = mainForm;
                     }
@@ -779,6 +782,7 @@ namespace TradePlugin
                         if (this.myLoginedForm != null)
                         {
                             TMainForm tm = (TMainForm)this.myLoginedForm;
+                            tm.SetCommodityPrice(commodityId, buyPrice, sellPrice);
                         }
 
                     }
@@ -805,15 +809,11 @@ namespace TradePlugin
         }
 
         /// <summary>
-        /// The library is released before Logoff runs, so the sign-out call goes through a library
-        /// that has already been disposed; its failure is only logged as a warning.
+        /// Signs out while the library is still open, then releases it; a failed sign-out is only
+        /// logged as a warning.
         /// </summary>
         public void Dispose()
         {
-            if (tradeLibrary != null)
-            {
-                tradeLibrary.Dispose();
-            }
             if (myPreLoginForm != null && !myPreLoginForm.IsDisposed)
             {
                 TMainForm tmPlugin = (TMainForm)myPreLoginForm;
@@ -831,6 +831,10 @@ namespace TradePlugin
                 if (!result)
                     Logger.wirte(MsgType.Warning, myText + "注销用户时发生错误，错误信息：" + info);
 
+            }
+            if (tradeLibrary != null)
+            {
+                tradeLibrary.Dispose();
             }
         }
     }

@@ -451,9 +451,8 @@ namespace TradePlugin
                 }
                 else
                 {
-                    // This branch is also taken for a null response, in which case reading
-                    // RetMessage throws and info becomes the exception message.
-                    info = "登录失败！" + responseVO.RetMessage;
+                    // This branch is also taken for a null response, which has no message to add.
+                    info = "登录失败！" + (responseVO == null ? string.Empty : responseVO.RetMessage);
                 }
             }
             catch (Exception ex)
@@ -595,9 +594,8 @@ namespace TradePlugin
                 }
                 else
                 {
-                    // As in Logon, a null response throws on RetMessage, and the form below is
-                    // then left open.
-                    info = "注销失败！" + responseVO.RetMessage;
+                    // As in Logon, a null response has no message to add.
+                    info = "注销失败！" + (responseVO == null ? string.Empty : responseVO.RetMessage);
                 }
                 // The main window is closed even when the server refuses the sign-out.
                 if (myLoginedForm != null && !myLoginedForm.IsDisposed)
@@ -652,9 +650,7 @@ namespace TradePlugin
                     setScreenSize();
                     try
                     {
-                        // If construction throws, the error is only logged and the old or null
-                        // form is returned as though the check passed, with info left at the
-                        // success text.
+                        // If construction throws, the error is logged and returned in info, with no form.
                         mainForm = new TMainForm(tradeLibrary, myHost.IdentityType);
                         mainForm.LockFormEvent += new EventHandler(mainForm_LockFormEvent);
                         mainForm.KLineEvent += new EventHandler<InterFace.CommodityInfoEventArgs>(mainForm_KLineEvent);
@@ -665,6 +661,8 @@ namespace TradePlugin
                     catch (Exception ex)
                     {
                         Logger.wirte(ex);
+                        info = ex.Message;
+                        return null;
                     }
                 }
                 return myLoginedForm;
@@ -706,8 +704,10 @@ namespace TradePlugin
         private ScreenSize getScreenSize()
         {
             // The working area is measured for a throwaway Form1, that is, the screen that form
-            // would sit on, and that form is never disposed here.
-            Rectangle r = Screen.GetWorkingArea(new Form1());
+            // would sit on; that form is disposed once measured.
+            Form1 form = new Form1();
+            Rectangle r = Screen.GetWorkingArea(form);
+            form.Dispose();
             int width = r.Width;
             int Hight = r.Height;
             ScreenSize screen = new ScreenSize();

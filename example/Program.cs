@@ -2,10 +2,7 @@ using System;
 using System.Collections;
 using System.Configuration;
 using System.Drawing;
-using System.IO;
 using System.Windows.Forms;
-using System.Xml;
-using PluginInterface;
 
 namespace TradeShell
 {
@@ -31,12 +28,7 @@ namespace TradeShell
             host.SystemText = "交易终端示例";
             host.SystamVersion = Application.ProductVersion;
 
-            TradePlugin.TradePlugin plugin = new TradePlugin.TradePlugin();
-            PluginConfigInfo configInfo = new PluginConfigInfo();
-            configInfo.XmlDoc = new XmlDocument();
-            configInfo.XmlDoc.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, plugin.ConfigFileName));
-            host.HtConfigInfo[plugin.Name] = configInfo;
-            plugin.Host = host;
+            TradePlugin.TradePlugin plugin = host.LoadPlugin();
 
             plugin.Initialize();
             if (!plugin.IsEnable)

@@ -1,7 +1,9 @@
 using System;
 using System.Collections;
 using System.Drawing;
+using System.IO;
 using System.Resources;
+using System.Xml;
 using PluginInterface;
 
 namespace TradeShell
@@ -38,6 +40,20 @@ namespace TradeShell
         public Icon SystemIcon { get; set; }
         public string SystemText { get; set; }
         public string SystamVersion { get; set; }
+
+        /// <summary>
+        /// 创建插件，读入程序目录中的插件配置文件，并把本宿主交给插件
+        /// </summary>
+        public TradePlugin.TradePlugin LoadPlugin()
+        {
+            TradePlugin.TradePlugin plugin = new TradePlugin.TradePlugin();
+            PluginConfigInfo configInfo = new PluginConfigInfo();
+            configInfo.XmlDoc = new XmlDocument();
+            configInfo.XmlDoc.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, plugin.ConfigFileName));
+            myHtConfigInfo[plugin.Name] = configInfo;
+            plugin.Host = this;
+            return plugin;
+        }
 
         public void Feedback(PluginCommunicateInfo info, IPlugin plugin)
         {

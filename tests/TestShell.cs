@@ -1,8 +1,5 @@
 using System;
 using System.Collections;
-using System.IO;
-using System.Xml;
-using PluginInterface;
 using TradeShell;
 using Xunit;
 
@@ -44,14 +41,7 @@ namespace TradePlugin.Tests
             host.SysLogonInfo.TraderID = traderId;
             host.SysLogonInfo.Password = password;
             host.SystemText = "测试宿主";
-
-            TradePlugin plugin = new TradePlugin();
-            PluginConfigInfo configInfo = new PluginConfigInfo();
-            configInfo.XmlDoc = new XmlDocument();
-            configInfo.XmlDoc.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, plugin.ConfigFileName));
-            host.HtConfigInfo[plugin.Name] = configInfo;
-            plugin.Host = host;
-            return plugin;
+            return host.LoadPlugin();
         }
     }
 }

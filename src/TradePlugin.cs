@@ -254,10 +254,10 @@ namespace TradePlugin
             string telecomServer = string.Empty;
             string netcomServer = string.Empty;
             string message = string.Empty;
-            string chartsURL = string.Empty;
+            string communicationUrl = string.Empty;
             // Starts as the formal run mode as a number string; a "RunMode" entry in the Systems
             // section replaces it, and the Debug check below compares that same form.
-            string windowSize = ((RunMode)RunMode.Formal).ToString("d");
+            string runMode = RunMode.Formal.ToString("d");
             XmlElement root = (XmlElement)xml.SelectSingleNode("Root");
 
             Hashtable Conf = myHost.ConfigurationInfo.getSection("Systems");
@@ -289,7 +289,7 @@ namespace TradePlugin
 
             if (Conf["RunMode"] != null)
             {
-                windowSize = (string)Conf["RunMode"];
+                runMode = (string)Conf["RunMode"];
             }
             XmlElement nodeXml;
             // The environment name is used as an element name under Root, so it must be a valid
@@ -306,7 +306,7 @@ namespace TradePlugin
                 strHttp = nodeXml.SelectSingleNode("Http").InnerText.Trim();
 
             if (nodeXml.SelectSingleNode("CommunicationUrl") != null)
-                chartsURL = nodeXml.SelectSingleNode("CommunicationUrl").InnerText.Trim();
+                communicationUrl = nodeXml.SelectSingleNode("CommunicationUrl").InnerText.Trim();
 
             if (nodeXml.SelectSingleNode("CurTelecomServer") != null)
                 telecomServer = nodeXml.SelectSingleNode("CurTelecomServer").InnerText.Trim();
@@ -370,10 +370,10 @@ namespace TradePlugin
             {
                 mySafePort = myPort;
             }
-            myCommunicationUrl = strHttp + myIpAddress + ":" + myPort + "/" + chartsURL;
-            mySafeCommunicationUrl = strHttp.Replace("http://", "https://") + myIpAddress + ":" + mySafePort + "/" + chartsURL;
+            myCommunicationUrl = strHttp + myIpAddress + ":" + myPort + "/" + communicationUrl;
+            mySafeCommunicationUrl = strHttp.Replace("http://", "https://") + myIpAddress + ":" + mySafePort + "/" + communicationUrl;
             // In debug run mode both addresses are the plain one, so secure calls go over http.
-            if (windowSize == ((int)RunMode.Debug).ToString("d"))
+            if (runMode == RunMode.Debug.ToString("d"))
             {
                 mySafeCommunicationUrl = myCommunicationUrl;
             }

@@ -206,13 +206,13 @@ namespace TradePlugin
         {
         }
 
-        public void SetLockTree(EventLockTree _LogoutEvent)
+        public void SetLockTree(EventLockTree _LockTreeEvent)
         {
             if (mainForm != null)
             {
-                if (_LogoutEvent != null)
+                if (_LockTreeEvent != null)
                 {
-                    mainForm.LockTreeEvent += new TMainForm.LockTree(_LogoutEvent);
+                    mainForm.LockTreeEvent += new TMainForm.LockTree(_LockTreeEvent);
                 }
             }
         }

@@ -130,7 +130,7 @@ namespace PluginInterface
         void SetPlayMessage(EventPlayMessage _PlayMessage);
         void CloseForm();
         void SetAgencyLogoutEvent(EventAgencyLogOut _AgencyLogoutEvent);
-        void SetLockTree(EventLockTree _LogoutEvent);
+        void SetLockTree(EventLockTree _LockTreeEvent);
         void SetReLoad(EventReLoad _ReLoad);
         void Initialize();
         bool AgencyLogon(ref string info);

@@ -708,12 +708,10 @@ namespace TradePlugin
             Form1 form = new Form1();
             Rectangle r = Screen.GetWorkingArea(form);
             form.Dispose();
-            int width = r.Width;
-            int Hight = r.Height;
             ScreenSize screen = new ScreenSize();
 
-            screen.width = width;
-            screen.hight = Hight;
+            screen.width = r.Width;
+            screen.hight = r.Height;
             return screen;
         }
         private void setSize(ScreenSize screenSize)
@@ -729,8 +727,7 @@ namespace TradePlugin
         }
         private void setScreenSize()
         {
-            ScreenSize screens = new ScreenSize();
-            screens = getScreenSize();
+            ScreenSize screens = getScreenSize();
             setSize(screens);
         }
 

@@ -94,7 +94,7 @@ namespace TradePlugin
         /// </summary>
         public string Version
         {
-            get { return Assembly.GetExecutingAssembly().GetName().Version.ToString() + "[" + TradeClientApp.Library.InterFace.AssemblyVersion + "]"; }
+            get { return Assembly.GetExecutingAssembly().GetName().Version.ToString() + "[" + InterFace.AssemblyVersion + "]"; }
         }
 
         /// <summary>
@@ -590,7 +590,7 @@ namespace TradePlugin
                 {
                     result = true;
                     info = "注销成功！";
-                    Logger.wirte(MELNOTOR.Log.MsgType.Normal, "TradePlugin 注销成功");
+                    Logger.wirte(MsgType.Normal, "TradePlugin 注销成功");
                 }
                 else
                 {

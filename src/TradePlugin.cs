@@ -813,13 +813,13 @@ namespace TradePlugin
         {
             if (myPreLoginForm != null && !myPreLoginForm.IsDisposed)
             {
-                TMainForm tmPlugin = (TMainForm)myPreLoginForm;
-                tmPlugin.CloseMainForm();
+                TMainForm tmForm = (TMainForm)myPreLoginForm;
+                tmForm.CloseMainForm();
             }
             if (myLoginedForm != null && !myLoginedForm.IsDisposed)
             {
-                TMainForm tmPlugin = (TMainForm)myLoginedForm;
-                tmPlugin.CloseMainForm();
+                TMainForm tmForm = (TMainForm)myLoginedForm;
+                tmForm.CloseMainForm();
             }
             if (isLogin)
             {
